@@ -250,8 +250,7 @@ namespace GShadePathDetector
 
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
-                    string executablePath;
-                    executablePath = executablePath = fileDialog.FileName.ToString();
+                    string executablePath = fileDialog.FileName;
                     string executableName = Path.GetFileName(executablePath);
 
                     foreach (string exe in exeBlacklist)
