@@ -257,7 +257,7 @@ namespace GShadePathDetector
                     {
                         if (exe == executableName)
                         {
-                            MessageBox.Show(executableName + " is not a valid executable for GShade installation. Please select the proper executable and try again.", "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(executableName + " is not a valid executable for GShade installation. Please select the proper executable and try again.", "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Error);
                             Close();
                             return;
                         }
@@ -267,7 +267,7 @@ namespace GShadePathDetector
 
                     if (executableProcess.HasExited)
                     {
-                        MessageBox.Show("Failed to locate the selected executable process. Please launch the executable and then try again.", "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        MessageBox.Show("Failed to locate the selected executable process. Please launch the executable and then try again.", "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Error);
                         Close();
                     }
 
@@ -276,7 +276,7 @@ namespace GShadePathDetector
                         System.Windows.Forms.Clipboard.SetText(executablePath);
                         executableProcess.Kill();
                         MessageBox.Show("Path to your selected executable: \r\n\r\n" + executablePath + "\r\n\r\nThis path has been copied to your clipboard, and you can paste it into the GShade Installer or GShade Control Panel.\r\n\r\nThe executable was closed so that you can install GShade to it.",
-                                        "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                                        "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Information);
                         Close();
                     }
                 }
@@ -298,7 +298,7 @@ namespace GShadePathDetector
 
             catch
             {
-                MessageBox.Show("Failed to locate the selected executable process. Please launch the executable and then try again.", "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show("Failed to locate the selected executable process. Please launch the executable and then try again.", "GShade Path Detector", MessageBoxButton.OK, MessageBoxImage.Error);
                 Close();
             }
         }
